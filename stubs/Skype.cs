@@ -97,14 +97,35 @@ namespace SKYPE4COMLib
     {
     }
 
-    // ApplicationReceiving is declared only: the stand-in has no application streams.
+    // Its static members are the Skype client, one per process: it reads its folder on a timer, on
+    // the thread that made the first Skype object. ApplicationReceiving is declared only: the
+    // stand-in has no application streams.
     public class Skype
     {
-        private readonly SkypeClient client = SkypeClient.Instance;
+        private static readonly string folder = Environment.GetEnvironmentVariable("SKYPE_HOME") ?? Environment.CurrentDirectory;
+        private static readonly List<Skype> skypes = new List<Skype>();
+        private static readonly User currentUser = new User { Handle = Environment.UserName, FullName = "" };
+        private static TUserStatus userStatus = TUserStatus.cusOnline;
+        private static int inboxRead = ReadLines("inbox.txt").Length;
+        private static Timer timer;
+        internal static readonly List<User> contacts = new List<User>();
+        internal static readonly List<AxSkypeContactList> contactLists = new List<AxSkypeContactList>();
+
+        static Skype()
+        {
+            ReadContacts();
+        }
 
         public Skype()
         {
-            client.Attach(this);
+            skypes.Add(this);
+            if (timer == null)
+            {
+                timer = new Timer();
+                timer.Interval = 500;
+                timer.Tick += (sender, e) => Read();
+                timer.Start();
+            }
         }
 
         public event _ISkypeEvents_MessageStatusEventHandler MessageStatus;
@@ -117,138 +138,83 @@ namespace SKYPE4COMLib
 
         public TUserStatus CurrentUserStatus
         {
-            get { return client.UserStatus; }
-            set { client.SetUserStatus(value); }
+            get { return userStatus; }
+            set
+            {
+                userStatus = value;
+                foreach (Skype skype in skypes)
+                {
+                    if (skype.UserStatus != null)
+                        skype.UserStatus(value);
+                }
+            }
         }
 
         public ChatMessage SendMessage(string Username, string Text)
         {
-            return client.Send(Username, Text);
-        }
-
-        internal void OnMessageStatus(ChatMessage message, TChatMessageStatus status)
-        {
-            if (MessageStatus != null)
-                MessageStatus(message, status);
-        }
-
-        internal void OnUserStatus(TUserStatus status)
-        {
-            if (UserStatus != null)
-                UserStatus(status);
-        }
-
-        internal void OnContactsFocused(string handle)
-        {
-            if (ContactsFocused != null)
-                ContactsFocused(handle);
-        }
-    }
-
-    // The client reads its folder on a timer, on the thread that made the first Skype object.
-    internal class SkypeClient
-    {
-        private static SkypeClient instance;
-        private readonly string folder = Environment.GetEnvironmentVariable("SKYPE_HOME") ?? Environment.CurrentDirectory;
-        private readonly List<Skype> skypes = new List<Skype>();
-        private readonly User currentUser = new User { Handle = Environment.UserName, FullName = "" };
-        private int inboxRead;
-        private Timer timer;
-
-        private SkypeClient()
-        {
-            Contacts = new List<User>();
-            ContactLists = new List<AxSkypeContactList>();
-            UserStatus = TUserStatus.cusOnline;
-            ReadContacts();
-            inboxRead = ReadLines("inbox.txt").Length;
-        }
-
-        internal static SkypeClient Instance
-        {
-            get { return instance ?? (instance = new SkypeClient()); }
-        }
-
-        internal List<User> Contacts { get; private set; }
-
-        internal List<AxSkypeContactList> ContactLists { get; private set; }
-
-        internal TUserStatus UserStatus { get; private set; }
-
-        internal void Attach(Skype skype)
-        {
-            skypes.Add(skype);
-            if (timer == null)
-            {
-                timer = new Timer();
-                timer.Interval = 500;
-                timer.Tick += (sender, e) => Read();
-                timer.Start();
-            }
-        }
-
-        internal ChatMessage Send(string handle, string text)
-        {
-            File.AppendAllText(Path.Combine(folder, "sent.txt"), handle + "\t" + text.Replace("\r", "\\r").Replace("\n", "\\n") + "\n");
-            ChatMessage message = new ChatMessage { Sender = currentUser, Body = text, Status = TChatMessageStatus.cmsSent };
-            foreach (Skype skype in skypes)
-                skype.OnMessageStatus(message, TChatMessageStatus.cmsSent);
+            File.AppendAllText(Path.Combine(folder, "sent.txt"), Username + "\t" + Text.Replace("\r", "\\r").Replace("\n", "\\n") + "\n");
+            ChatMessage message = new ChatMessage { Sender = currentUser, Body = Text, Status = TChatMessageStatus.cmsSent };
+            RaiseMessageStatus(message);
             return message;
         }
 
-        internal void SetUserStatus(TUserStatus status)
-        {
-            UserStatus = status;
-            foreach (Skype skype in skypes)
-                skype.OnUserStatus(status);
-        }
-
-        internal void FocusContact(string handle)
+        private static void RaiseMessageStatus(ChatMessage message)
         {
             foreach (Skype skype in skypes)
-                skype.OnContactsFocused(handle);
+            {
+                if (skype.MessageStatus != null)
+                    skype.MessageStatus(message, message.Status);
+            }
         }
 
-        private string[] ReadLines(string name)
+        internal static void FocusContact(string handle)
+        {
+            foreach (Skype skype in skypes)
+            {
+                if (skype.ContactsFocused != null)
+                    skype.ContactsFocused(handle);
+            }
+        }
+
+        private static string[] ReadLines(string name)
         {
             string path = Path.Combine(folder, name);
             return File.Exists(path) ? File.ReadAllLines(path) : new string[0];
         }
 
-        private void Read()
+        private static void Read()
         {
             ReadContacts();
             string[] inbox = ReadLines("inbox.txt");
             for (; inboxRead < inbox.Length; inboxRead++)
             {
                 string[] fields = inbox[inboxRead].Split(new[] { '\t' }, 2);
-                User sender = Contacts.Find(user => user.Handle == fields[0]) ?? new User { Handle = fields[0], FullName = "" };
-                ChatMessage message = new ChatMessage { Sender = sender, Body = fields[1], Status = TChatMessageStatus.cmsReceived };
-                foreach (Skype skype in skypes)
-                    skype.OnMessageStatus(message, TChatMessageStatus.cmsReceived);
+                User sender = contacts.Find(user => user.Handle == fields[0]) ?? new User { Handle = fields[0], FullName = "" };
+                RaiseMessageStatus(new ChatMessage { Sender = sender, Body = fields[1], Status = TChatMessageStatus.cmsReceived });
             }
         }
 
-        private void ReadContacts()
+        // New contacts join every contact list; one whose status changed is announced to them.
+        private static void ReadContacts()
         {
             foreach (string line in ReadLines("contacts.txt"))
             {
                 string[] fields = line.Split('\t');
                 if (fields.Length < 3)
                     continue;
-                User user = Contacts.Find(contact => contact.Handle == fields[0]);
+                User user = contacts.Find(contact => contact.Handle == fields[0]);
                 bool added = user == null;
                 if (added)
                 {
                     user = new User { Handle = fields[0] };
-                    Contacts.Add(user);
+                    contacts.Add(user);
                 }
                 TOnlineStatus status = (TOnlineStatus)Enum.Parse(typeof(TOnlineStatus), fields[2]);
                 bool changed = user.OnlineStatus != status;
                 user.FullName = fields[1];
                 user.Aliases = fields.Length > 3 ? fields[3] : "";
                 user.OnlineStatus = status;
-                foreach (AxSkypeContactList list in ContactLists.ToArray())
+                foreach (AxSkypeContactList list in contactLists.ToArray())
                 {
                     if (added)
                         list.AddContact(user);

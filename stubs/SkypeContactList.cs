@@ -30,16 +30,15 @@ namespace AxSKYPECONTACTSLib
 
     public class AxSkypeContactList : ListView, ISupportInitialize
     {
-        private readonly SkypeClient client = SkypeClient.Instance;
         private ListViewItem focusedContact;
 
         public AxSkypeContactList()
         {
             View = View.List;
             HideSelection = false;
-            foreach (User user in client.Contacts)
+            foreach (User user in Skype.contacts)
                 AddContact(user);
-            client.ContactLists.Add(this);
+            Skype.contactLists.Add(this);
         }
 
         public event _DSkypeContactListEvents_SelectionChangeEventHandler SelectionChange;
@@ -67,25 +66,15 @@ namespace AxSKYPECONTACTSLib
         {
         }
 
-        private static string Label(User user)
-        {
-            return (string.IsNullOrEmpty(user.FullName) ? user.Handle : user.FullName) + " (" + user.OnlineStatus.ToString().Substring(3) + ")";
-        }
-
         internal void AddContact(User user)
         {
-            ListViewItem item = new ListViewItem(Label(user));
+            ListViewItem item = new ListViewItem(string.IsNullOrEmpty(user.FullName) ? user.Handle : user.FullName);
             item.Tag = user;
             Items.Add(item);
         }
 
         internal void ChangeStatus(User user)
         {
-            foreach (ListViewItem item in Items)
-            {
-                if (item.Tag == user)
-                    item.Text = Label(user);
-            }
             if (OnlineStatusChange != null)
                 OnlineStatusChange(this, new _DSkypeContactListEvents_OnlineStatusChangeEvent(user, user.OnlineStatus));
         }
@@ -98,13 +87,13 @@ namespace AxSKYPECONTACTSLib
             if (FocusedItem != null && FocusedItem != focusedContact)
             {
                 focusedContact = FocusedItem;
-                client.FocusContact(((User)focusedContact.Tag).Handle);
+                Skype.FocusContact(((User)focusedContact.Tag).Handle);
             }
         }
 
         protected override void Dispose(bool disposing)
         {
-            client.ContactLists.Remove(this);
+            Skype.contactLists.Remove(this);
             base.Dispose(disposing);
         }
     }

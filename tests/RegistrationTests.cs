@@ -13,36 +13,23 @@ namespace Tests
     {
         private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
 
-        public RegistrationTests()
+        // Runs the program as a user does, in a folder that holds the two modules, and returns the
+        // registry once it lists that many modules (ten seconds at most).
+        private string[] Run(string program, int registered)
         {
             File.WriteAllText(Path.Combine(folder, "skypecontacts.ocx"), "");
             File.WriteAllText(Path.Combine(folder, "skype4com.dll"), "");
-        }
-
-        private string Registry
-        {
-            get { return Path.Combine(folder, "registry"); }
-        }
-
-        private void Run(string program)
-        {
+            string registry = Path.Combine(folder, "registry");
             ProcessStartInfo start = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, program));
             start.UseShellExecute = false;
             start.WorkingDirectory = folder;
-            start.EnvironmentVariables["REGSVR32_REGISTRY"] = Registry;
-            using (Process process = Process.Start(start))
-            {
-                process.WaitForExit();
-            }
-        }
-
-        private string[] WaitForRegistrations(int count)
-        {
+            start.EnvironmentVariables["REGSVR32_REGISTRY"] = registry;
+            Process.Start(start).WaitForExit();
             string[] lines = new string[0];
-            for (int i = 0; i < 100 && lines.Length != count; i++)
+            for (int i = 0; i < 100 && lines.Length != registered; i++)
             {
                 Thread.Sleep(100);
-                lines = File.Exists(Registry) ? File.ReadAllLines(Registry) : lines;
+                lines = File.Exists(registry) ? File.ReadAllLines(registry) : lines;
             }
             return lines;
         }
@@ -50,21 +37,15 @@ namespace Tests
         [Fact]
         public void InstallRegistersBothModules()
         {
-            Run("SkypeStudio.InstallUtill.exe");
-
-            string[] expected = { Path.Combine(folder, "skype4com.dll"), Path.Combine(folder, "skypecontacts.ocx") };
-            Assert.Equal(expected, WaitForRegistrations(2).OrderBy(line => line));
+            string[] modules = { Path.Combine(folder, "skype4com.dll"), Path.Combine(folder, "skypecontacts.ocx") };
+            Assert.Equal(modules, Run("SkypeStudio.InstallUtill.exe", 2).OrderBy(line => line));
         }
 
         [Fact]
         public void UninstallRemovesBothRegistrations()
         {
-            Run("SkypeStudio.InstallUtill.exe");
-            Assert.Equal(2, WaitForRegistrations(2).Length);
-
-            Run("SkypeStudio.UninstallUtill.exe");
-
-            Assert.Empty(WaitForRegistrations(0));
+            Assert.Equal(2, Run("SkypeStudio.InstallUtill.exe", 2).Length);
+            Assert.Empty(Run("SkypeStudio.UninstallUtill.exe", 0));
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Tests
             Assert.Equal(1, Studio.Run(() => Application.OpenForms.Cast<Form>().Count(form => form.Text == "Skype Application")));
             Assert.True(Studio.Run(() => window.Visible && window.Controls[0] is SkypeStudioControl));
             ListView contacts = studio.Find<ListView>("axSkypeContactList1");
-            Assert.Equal(new[] { "Alice Smith (Online)", "bob (Away)" }, Studio.Run(() => contacts.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray()));
+            Assert.Equal(new[] { "Alice Smith", "bob" }, Studio.Run(() => contacts.Items.Cast<ListViewItem>().Select(item => item.Text).ToArray()));
         }
     }
 }
