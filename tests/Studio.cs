@@ -1,18 +1,16 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using Valdezo.SkypeVs;
 using VisualStudioStandIn;
 
 namespace Tests
 {
-    /// <summary>
-    /// The add-on's start, run once for the tests on one UI thread with its message loop, as the
-    /// program runs it: the Skype client is one per process. Its Skype network is a new folder
-    /// with two contacts, and it opens two documents.
-    /// </summary>
+    // The add-on's start, run once for its tests as the program runs it, on one UI thread that runs
+    // each test: the Skype client is one per process. Its Skype network is a new folder with two
+    // contacts, and it opens two documents.
     public class Studio
     {
         private static readonly Control ui = StartUiThread();
@@ -20,11 +18,15 @@ namespace Tests
         public Studio()
         {
             Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
-            File.WriteAllText(Path.Combine(Folder, "contacts.txt"), "alice\tAlice Smith\tolsOnline\tali\nbob\t\tolsAway\n");
+            WriteContacts("alice\tAlice Smith\tolsOnline\tali\nbob\t\tolsAway\n");
             File.WriteAllText(Path.Combine(Folder, "first.txt"), "alpha beta");
             File.WriteAllText(Path.Combine(Folder, "second.txt"), "gamma delta");
             Environment.SetEnvironmentVariable("SKYPE_HOME", Folder);
-            Ide = Run(() => Valdezo.SkypeVs.Example.Program.Start(new[] { Path.Combine(Folder, "first.txt"), Path.Combine(Folder, "second.txt") }));
+            Run(() =>
+            {
+                Ide = Valdezo.SkypeVs.Example.Program.Start(new[] { Path.Combine(Folder, "first.txt"), Path.Combine(Folder, "second.txt") });
+                Ide.MainWindow.Show();
+            });
         }
 
         public string Folder { get; private set; }
@@ -48,46 +50,66 @@ namespace Tests
             return control;
         }
 
-        public static T Run<T>(Func<T> step)
+        public static void Run(Action test)
         {
-            return (T)ui.Invoke(step);
+            ui.Invoke(test);
         }
 
-        public static void Run(Action step)
-        {
-            ui.Invoke(step);
-        }
-
-        /// <summary>
-        /// Waits up to ten seconds while the UI thread runs.
-        /// </summary>
+        // Runs the UI thread's messages until the condition holds, ten seconds at most.
         public static bool WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 100; i++)
+            for (int i = 0; i < 100 && !condition(); i++)
             {
-                if (Run(condition))
-                    return true;
+                Application.DoEvents();
                 Thread.Sleep(100);
             }
-            return false;
+            return condition();
         }
 
-        /// <summary>
-        /// Clicks View, Skype Application and returns the window that it shows.
-        /// </summary>
+        // Clicks View, Skype Application and returns the window that it shows.
         public Form OpenSkypeWindow()
         {
-            return Run(() =>
-            {
-                ToolStripMenuItem view = (ToolStripMenuItem)Ide.MainWindow.MainMenuStrip.Items[0];
-                view.DropDownItems.Cast<ToolStripItem>().Single(item => item.Text == "Skype Application").PerformClick();
-                return Application.OpenForms.Cast<Form>().Single(form => form.Text == "Skype Application");
-            });
+            ToolStripMenuItem view = (ToolStripMenuItem)Ide.MainWindow.MainMenuStrip.Items[0];
+            view.DropDownItems.Cast<ToolStripItem>().Single(item => item.Text == "Skype Application").PerformClick();
+            return Application.OpenForms.Cast<Form>().Single(form => form.Text == "Skype Application");
         }
 
         public T Find<T>(string name) where T : Control
         {
-            return Run(() => (T)OpenSkypeWindow().Controls.Find(name, true).Single());
+            return (T)OpenSkypeWindow().Controls.Find(name, true).Single();
+        }
+
+        // Selects the contacts as clicks would, the last one getting the focus.
+        public void SelectContacts(params int[] indexes)
+        {
+            ListView contacts = Find<ListView>("axSkypeContactList1");
+            contacts.SelectedItems.Clear();
+            foreach (int index in indexes)
+            {
+                contacts.Items[index].Focused = true;
+                contacts.Items[index].Selected = true;
+            }
+        }
+
+        // Replaces contacts.txt at once, so that the Skype client never reads half of it.
+        public void WriteContacts(string text)
+        {
+            string path = Path.Combine(Folder, "contacts.txt");
+            File.WriteAllText(path + ".new", text);
+            File.Delete(path);
+            File.Move(path + ".new", path);
+        }
+
+        public string[] Sent()
+        {
+            string path = Path.Combine(Folder, "sent.txt");
+            return File.Exists(path) ? File.ReadAllLines(path) : new string[0];
+        }
+
+        // Raises an input event (OnKeyUp, OnMouseUp) as the user's key or mouse would.
+        public static void Raise(Control control, string method, EventArgs e)
+        {
+            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
         }
     }
 }

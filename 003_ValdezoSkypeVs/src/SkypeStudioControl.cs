@@ -60,7 +60,11 @@ namespace Valdezo.SkypeVs
 
             InitializeComponent();
 
-            
+            this.skype = new Skype();
+            this.skype.MessageStatus += new _ISkypeEvents_MessageStatusEventHandler(this.SkypeMessageStatusChanged);
+            this.skype.UserStatus += new _ISkypeEvents_UserStatusEventHandler(this.skype_UserStatus);
+            this.skype.ContactsFocused += new _ISkypeEvents_ContactsFocusedEventHandler(this.skype_ContactsFocused);
+            this.skype.ApplicationReceiving += new _ISkypeEvents_ApplicationReceivingEventHandler(this.skype_ApplicationReceiving);
         }
 
         /// <summary>
@@ -417,6 +421,7 @@ namespace Valdezo.SkypeVs
             this.axSkypeContactList1.Size = new System.Drawing.Size(585, 372);
             this.axSkypeContactList1.TabIndex = 1;
             this.axSkypeContactList1.SelectionChange += new AxSKYPECONTACTSLib._DSkypeContactListEvents_SelectionChangeEventHandler(this.axSkypeContactList1_SelectionChange);
+            this.axSkypeContactList1.OnlineStatusChange += new AxSKYPECONTACTSLib._DSkypeContactListEvents_OnlineStatusChangeEventHandler(this.axSkypeContactList1_OnlineStatusChange);
             // 
             // htmlRichTextBox1
             // 
