@@ -1,8 +1,13 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
+using Microsoft.VisualStudio.TextManager.Interop;
 using SKYPE4COMLib;
 using Valdezo.SkypeVs;
 using VisualStudioStandIn;
@@ -154,6 +159,78 @@ namespace Tests
 
                 Assert.True(Studio.WaitFor(() => received != null));
                 Assert.Equal("Alice Smith : howdy\n", new ReceiveMessage(received).ToString());
+            });
+        }
+
+        // A command filter of the test's own: counts the commands that reach it and passes them on.
+        private class CommandProbe : IOleCommandTarget
+        {
+            public IOleCommandTarget Next;
+            public int Commands;
+
+            public int Exec(ref Guid pguidCmdGroup, uint nCmdID, uint nCmdexecopt, IntPtr pvaIn, IntPtr pvaOut)
+            {
+                Commands++;
+                return Next.Exec(ref pguidCmdGroup, nCmdID, nCmdexecopt, pvaIn, pvaOut);
+            }
+
+            public int QueryStatus(ref Guid pguidCmdGroup, uint cCmds, OLECMD[] prgCmds, IntPtr pCmdText)
+            {
+                Commands++;
+                return Next.QueryStatus(ref pguidCmdGroup, cCmds, prgCmds, pCmdText);
+            }
+        }
+
+        private static void SelectWithMouse(TextBox editor, int start, int length)
+        {
+            editor.Select(start, length);
+            Studio.Raise(editor, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+        }
+
+        [Fact]
+        public void SelectedEditorTextGoesToEachSelectedContact()
+        {
+            Studio.Run(() =>
+            {
+                IOleCommandTarget control = (IOleCommandTarget)studio.OpenSkypeWindow().Controls[0];
+                ToolStripItem sendSelection = studio.Find<ToolStrip>("toolStrip1").Items[0];
+                int sent = studio.Sent().Length;
+                TabControl documents = (TabControl)studio.Ide.MainWindow.Controls[0];
+                TextBox first = (TextBox)documents.TabPages[0].Controls[0];
+                TextBox second = (TextBox)documents.TabPages[1].Controls[0];
+                IntPtr codeWindow;
+                Guid codeWindowGuid = typeof(IVsCodeWindow).GUID;
+                ((IVsWindowFrame)documents.TabPages[0].Tag).QueryViewInterface(ref codeWindowGuid, out codeWindow);
+                IVsTextView firstView;
+                ((IVsCodeWindow)Marshal.GetObjectForIUnknown(codeWindow)).GetPrimaryView(out firstView);
+                CommandProbe probe = new CommandProbe();
+                firstView.AddCommandFilter(probe, out probe.Next);
+
+                documents.SelectedIndex = 1;
+                documents.SelectedIndex = 0;
+                studio.SelectContacts(0, 1);
+                SelectWithMouse(first, 0, 0);
+                Assert.False(sendSelection.Enabled);
+                SelectWithMouse(first, 0, 5);
+                Assert.True(sendSelection.Enabled);
+                sendSelection.PerformClick();
+                Assert.Equal(new[] { "alice\talpha", "bob\talpha" }, studio.Sent().Skip(sent));
+                studio.SelectContacts();
+                Assert.False(sendSelection.Enabled);
+
+                OLECMD[] commands = new OLECMD[1];
+                Guid group = VSConstants.VSStd2K;
+                Assert.Equal(VSConstants.S_OK, control.QueryStatus(ref group, 1, commands, IntPtr.Zero));
+                Assert.NotEqual(0u, commands[0].cmdf);
+                Assert.Equal(3, probe.Commands);
+
+                documents.SelectedIndex = 1;
+                studio.SelectContacts(1);
+                SelectWithMouse(second, 6, 5);
+                SelectWithMouse(first, 6, 4);
+                Assert.Equal(4, probe.Commands);
+                sendSelection.PerformClick();
+                Assert.Equal(new[] { "bob\tdelta" }, studio.Sent().Skip(sent + 2));
             });
         }
     }

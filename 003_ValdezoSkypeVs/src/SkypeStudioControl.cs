@@ -65,6 +65,7 @@ namespace Valdezo.SkypeVs
             this.skype.UserStatus += new _ISkypeEvents_UserStatusEventHandler(this.skype_UserStatus);
             this.skype.ContactsFocused += new _ISkypeEvents_ContactsFocusedEventHandler(this.skype_ContactsFocused);
             this.skype.ApplicationReceiving += new _ISkypeEvents_ApplicationReceivingEventHandler(this.skype_ApplicationReceiving);
+            RDT.AdviseRunningDocTableEvents(this, out _rdtEventCookie);
         }
 
         /// <summary>
