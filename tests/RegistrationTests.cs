@@ -13,16 +13,17 @@ namespace Tests
     {
         private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
 
-        // Runs the program as a user does, in a folder that holds the two modules, and returns the
-        // registry once it lists that many modules (ten seconds at most).
+        // Runs the program as a user does, from a folder that holds it and the two modules, started
+        // in another directory, and returns the registry once it lists that many modules (ten
+        // seconds at most).
         private string[] Run(string program, int registered)
         {
             File.WriteAllText(Path.Combine(folder, "skypecontacts.ocx"), "");
             File.WriteAllText(Path.Combine(folder, "skype4com.dll"), "");
             string registry = Path.Combine(folder, "registry");
-            ProcessStartInfo start = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, program));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, program), Path.Combine(folder, program), true);
+            ProcessStartInfo start = new ProcessStartInfo("mono", Path.Combine(folder, program));
             start.UseShellExecute = false;
-            start.WorkingDirectory = folder;
             start.EnvironmentVariables["REGSVR32_REGISTRY"] = registry;
             Process.Start(start).WaitForExit();
             string[] lines = new string[0];
