@@ -153,13 +153,19 @@ namespace VisualStudioStandIn
         public void OnBeforeDocumentWindowShow(uint docCookie, int fFirstShow, IVsWindowFrame pFrame)
         {
             foreach (IVsRunningDocTableEvents sink in sinks.ToArray())
-                sink.OnBeforeDocumentWindowShow(docCookie, fFirstShow, pFrame);
+                sink?.OnBeforeDocumentWindowShow(docCookie, fFirstShow, pFrame);
         }
 
         public int AdviseRunningDocTableEvents(IVsRunningDocTableEvents pSink, out uint pdwCookie)
         {
             sinks.Add(pSink);
             pdwCookie = (uint)sinks.Count;
+            return S_OK;
+        }
+
+        public int UnadviseRunningDocTableEvents(uint dwCookie)
+        {
+            sinks[(int)dwCookie - 1] = null;
             return S_OK;
         }
 
@@ -177,7 +183,6 @@ namespace VisualStudioStandIn
         public int UnlockDocument(uint grfRDTLockType, uint dwCookie) { return E_NOTIMPL; }
         public int FindAndLockDocument(uint dwRDTLockType, string pszMkDocument, out IVsHierarchy ppHier, out uint pitemid, out IntPtr ppunkDocData, out uint pdwCookie) { ppHier = default; pitemid = default; ppunkDocData = default; pdwCookie = default; return E_NOTIMPL; }
         public int RenameDocument(string pszMkDocumentOld, string pszMkDocumentNew, IntPtr pHier, uint itemidNew) { return E_NOTIMPL; }
-        public int UnadviseRunningDocTableEvents(uint dwCookie) { return E_NOTIMPL; }
         public int NotifyDocumentChanged(uint dwCookie, uint grfDocChanged) { return E_NOTIMPL; }
         public int NotifyOnAfterSave(uint dwCookie) { return E_NOTIMPL; }
         public int GetRunningDocumentsEnum(out IEnumRunningDocuments ppenum) { ppenum = default; return E_NOTIMPL; }

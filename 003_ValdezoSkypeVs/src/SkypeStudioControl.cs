@@ -112,7 +112,11 @@ namespace Valdezo.SkypeVs
 
             Guid generalPaneGuid = VSConstants.GUID_OutWindowGeneralPane; // P.S. There's also the GUID_OutWindowDebugPane available.
             IVsOutputWindowPane generalPane;
-            outWindow.GetPane(ref generalPaneGuid, out generalPane);
+            if (ErrorHandler.Failed(outWindow.GetPane(ref generalPaneGuid, out generalPane)))
+            {
+                outWindow.CreatePane(ref generalPaneGuid, "General", 1, 0);
+                outWindow.GetPane(ref generalPaneGuid, out generalPane);
+            }
 
             generalPane.OutputString(str);
         }
@@ -228,6 +232,7 @@ namespace Valdezo.SkypeVs
             }
 
             IVsCodeWindow codeWindow = (IVsCodeWindow)Marshal.GetObjectForIUnknown(pUnknown);
+            Marshal.Release(pUnknown);
             
             IVsTextView textView = null;
             nRes = codeWindow.GetPrimaryView(out textView);
@@ -241,8 +246,10 @@ namespace Valdezo.SkypeVs
             IVsHierarchy hierarchy;
             uint id;
             IntPtr intPtr;
-            // Only the file name is kept from the document info.
+            // Only the file name is kept from the document info; the document data is released.
             nRes = RDT.GetDocumentInfo(docCookie, out cookie, out pdwAttrib, out itemid, out fileName, out hierarchy, out id, out intPtr);
+            if (intPtr != IntPtr.Zero)
+                Marshal.Release(intPtr);
             m_FileName = fileName;
 
             return 0;
@@ -338,6 +345,11 @@ namespace Valdezo.SkypeVs
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                HandleTextViewChange(null);
+                RDT.UnadviseRunningDocTableEvents(_rdtEventCookie);
             }
             base.Dispose(disposing);
         }
