@@ -228,7 +228,7 @@ namespace Valdezo.SkypeVs
             if (pUnknown.ToInt32() == 0)
             {
                 HandleTextViewChange(null);
-                return 0;
+                return VSConstants.S_OK;
             }
 
             IVsCodeWindow codeWindow = (IVsCodeWindow)Marshal.GetObjectForIUnknown(pUnknown);
@@ -252,7 +252,7 @@ namespace Valdezo.SkypeVs
                 Marshal.Release(intPtr);
             m_FileName = fileName;
 
-            return 0;
+            return VSConstants.S_OK;
         }
 
         int IVsRunningDocTableEvents.OnBeforeLastDocumentUnlock(uint docCookie, uint dwRDTLockType, uint dwReadLocksRemaining, uint dwEditLocksRemaining)
