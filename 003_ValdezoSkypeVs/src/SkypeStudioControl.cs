@@ -239,17 +239,17 @@ namespace Valdezo.SkypeVs
 
             HandleTextViewChange(textView);
             
-            uint cookie;
-            uint pdwAttrib;
-            uint itemid;
+            uint flags;
+            uint readLocks;
+            uint editLocks;
             string fileName;
             IVsHierarchy hierarchy;
-            uint id;
-            IntPtr intPtr;
+            uint itemId;
+            IntPtr docData;
             // Only the file name is kept from the document info; the document data is released.
-            nRes = RDT.GetDocumentInfo(docCookie, out cookie, out pdwAttrib, out itemid, out fileName, out hierarchy, out id, out intPtr);
-            if (intPtr != IntPtr.Zero)
-                Marshal.Release(intPtr);
+            nRes = RDT.GetDocumentInfo(docCookie, out flags, out readLocks, out editLocks, out fileName, out hierarchy, out itemId, out docData);
+            if (docData != IntPtr.Zero)
+                Marshal.Release(docData);
             m_FileName = fileName;
 
             return VSConstants.S_OK;
